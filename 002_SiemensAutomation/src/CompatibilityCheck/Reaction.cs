@@ -20,6 +20,14 @@ namespace Siemens.Automation.CompatibilityCheck
         /// <summary>
         /// A reaction which prevents starting the new TIA Portal and performing the upgrade.
         /// </summary>
-        PreventInstallation = -3
+        PreventInstallation = -3,
+        /// <summary>
+        /// Alias of NoStartup, the name that is written into a setup's file.
+        /// </summary>
+        DisplayMessage = NoStartup,
+        /// <summary>
+        /// Alias of PreventInstallation, the name that is written into a setup's file.
+        /// </summary>
+        ExitInstallation = PreventInstallation
     }
 }

@@ -86,7 +86,7 @@ public abstract class Incompatibilities : IncompatibilitiesBase
     private static IEnumerable<FileInfo> GetInfoBaseFiles()
     {
         var containingFolder = Path.GetDirectoryName(
-            Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", "").Replace("file://", "\\\\"));
+            new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
 
         foreach (var file in GetInfoBaseFiles(containingFolder))
         {

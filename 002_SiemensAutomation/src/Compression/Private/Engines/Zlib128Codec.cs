@@ -49,7 +49,7 @@ namespace Siemens.Automation.Compression.Private.Engines
 		{
 			// zlib accepts a deflate dictionary only after init and before the first deflate call.
 			// The raw zlib status is returned.
-			return NativeMethods.DeflateSetDictionary(m_UnmanagedStream, dictionary.Value, (uint)dictionary.Length);
+			return NativeMethods.DeflateSetDictionary(m_UnmanagedStream, (byte[])dictionary.Value, (uint)dictionary.Length);
 		}
 
 		protected internal override int Compress(CompressionFlush flush)
@@ -75,7 +75,7 @@ namespace Siemens.Automation.Compression.Private.Engines
 		protected internal override int SetDictionaryForDecompression(ZlibDeflateDictionary dictionary)
 		{
 			// zlib accepts an inflate dictionary once inflate has reported that it needs one.
-			return NativeMethods.InflateSetDictionary(m_UnmanagedStream, dictionary.Value, (uint)dictionary.Length);
+			return NativeMethods.InflateSetDictionary(m_UnmanagedStream, (byte[])dictionary.Value, (uint)dictionary.Length);
 		}
 
 		protected internal override int Decompress(CompressionFlush flush)

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Xml;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Siemens.Automation.CompatibilityCheck.Tests
+{
+    /// <summary>
+    /// Job 1: the setup check, the program's start.
+    /// </summary>
+    public class SetupCheckTests
+    {
+        const string Rules = @"<infoBase>
+  <productLine><productVersion id='A_V1' displayName='Alpha' displayVersion='1.0'/></productLine>
+  <productLine><productVersion id='B_V([0-9])' displayName='Beta' displayVersion='$1.0'/></productLine>
+  <incompatibilityPair id1='A_' id2='B_' result='PreventInstallation' setupMessageId='IncompatibleProducts'/>
+</infoBase>";
+
+        [Fact]
+        public void SetupCheck_WritesTheClashOfAnAddedProductIntoTheSetupFile()
+        {
+            using (var layout = new Layout())
+            {
+                layout.CopyBuilt("app", "Siemens.Automation.CompatibilityCheck.exe", "libzlib128-tia.so");
+                layout.WriteMpk("app/InfoBase/rules.mpk", "rules.xml", Rules);
+                layout.Write("install/Meta/ProductVersion/A.xml", "<productVersion id='A_V1'><product displayName='Alpha' displayVersion='1.0' type='Product'/></productVersion>");
+                string setupInfo = layout.Write("SetupInfo.xml", "<SetupInfo language='en'><AddedProducts><ProductVersion id='B_V2'/></AddedProducts></SetupInfo>");
+
+                // Mono's registry, pointed at the layout; the started program inherits the setting.
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(layout.Root, "registry"));
+                using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Siemens\Automation\_InstalledSW\TIAP16\EditionMain"))
+                    key.SetValue("Path", Path.Combine(layout.Root, "install"));
+
+                string output;
+                Assert.Equal(0, layout.Run("app/Siemens.Automation.CompatibilityCheck.exe", "-caller=Setup -file=SetupInfo.xml", out output));
+
+                var document = new XmlDocument();
+                document.Load(setupInfo);
+                var issues = (XmlElement)document.SelectSingleNode("/SetupInfo/Compatibility/IssuesAddedRemovedProductsOnly");
+                Assert.Equal("ExitInstallation", issues.GetAttribute("result"));
+            }
+        }
+
+        [Fact]
+        public void Main_ReturnsMinusOneForBadArgumentsAndMinusTwoForMalformedXml()
+        {
+            using (var layout = new Layout())
+            {
+                string malformed = layout.Write("SetupInfo.xml", "<SetupInfo><AddedProducts></SetupInfo>");
+
+                Assert.Equal(-1, Analyzer.Main(new[] { "-caller=setup" }));
+                Assert.Equal(-1, Analyzer.Main(new[] { "-caller=portal", "-file=" + malformed }));
+                Assert.Equal(-2, Analyzer.Main(new[] { "-caller=tiap", "-file=" + malformed }));
+            }
+        }
+    }
+}
