@@ -39,6 +39,9 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
                 document.Load(setupInfo);
                 var issues = (XmlElement)document.SelectSingleNode("/SetupInfo/Compatibility/IssuesAddedRemovedProductsOnly");
                 Assert.Equal("ExitInstallation", issues.GetAttribute("result"));
+                string message = issues.SelectSingleNode("DisplayMessage").InnerText;
+                Assert.Contains("Alpha 1.0", message);
+                Assert.Contains("Beta 2.0", message);
             }
         }
 
