@@ -1,0 +1,56 @@
+using Xunit;
+
+namespace Siemens.Automation.CompatibilityCheck.Tests
+{
+    /// <summary>
+    /// Job 2: the statement for a calling program, started through the example as the README
+    /// lays it out.
+    /// </summary>
+    public class StatementTests
+    {
+        const string Rules = @"<infoBase>
+  <productLine><productVersion id='A_V1' displayName='Alpha' displayVersion='1.0'/></productLine>
+  <productLine><productVersion id='B_V([0-9])' displayName='Beta' displayVersion='$1.0'/></productLine>
+  <incompatibilityPair id1='A_' id2='B_' result='NoStartup' portalMessageId='IncompatibleProducts'/>
+</infoBase>";
+
+        static string[] RunExample(string installedProductId, string displayName)
+        {
+            using (var layout = new Layout())
+            {
+                layout.CopyBuilt("bin", "StatementExample.exe", "Siemens.Automation.CompatibilityCheck.exe", "libzlib128-tia.so");
+                layout.WriteMpk("InfoBase/rules.mpk", "rules.xml", Rules);
+                layout.Write("Meta/ProductVersion/A.xml", "<productVersion id='A_V1'><product displayName='Alpha' displayVersion='1.0' type='Product'/></productVersion>");
+                layout.WriteMpk("Meta/ProductVersion/Other.mpk", "Other.xml", "<productVersion id='" + installedProductId + "'><product displayName='" + displayName + "' displayVersion='2.0' type='Product'/></productVersion>");
+
+                string output;
+                Assert.Equal(0, layout.Run("bin/StatementExample.exe", "", out output));
+                return output.Split('\n');
+            }
+        }
+
+        [Fact]
+        public void Statement_NamesTheClashingPairOfInstalledProducts()
+        {
+            string[] lines = RunExample("B_V2", "Beta");
+
+            Assert.Contains(lines[0], new[] { "NoStartup", "DisplayMessage" });
+            Assert.Equal("Incompatible products", lines[1]);
+            string message = string.Join("\n", lines, 2, lines.Length - 2);
+            Assert.Contains("Alpha 1.0", message);
+            Assert.Contains("Beta 2.0", message);
+        }
+
+        [Fact]
+        public void Statement_NamesAnInstalledProductThatNoProductLineKnows()
+        {
+            string[] lines = RunExample("Z_V2", "Zeta");
+
+            Assert.Equal("UnknownProduct", lines[0]);
+            Assert.Equal("Unknown products", lines[1]);
+            string message = string.Join("\n", lines, 2, lines.Length - 2);
+            Assert.Contains("Zeta 2.0", message);
+            Assert.DoesNotContain("Alpha", message);
+        }
+    }
+}
