@@ -17,6 +17,11 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
         /// </summary>
         internal static readonly byte[] Dictionary = Encoding.GetEncoding(1252).GetBytes("<./>\r\n");
 
+        /// <summary>
+        /// The installed product Alpha 1.0.
+        /// </summary>
+        internal const string Alpha = "<productVersion id='A_V1'><product displayName='Alpha' displayVersion='1.0' type='Product'/></productVersion>";
+
         internal readonly string Root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
         internal string FilePath(string relativePath)
@@ -44,6 +49,19 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
                 byte[] data = Zlib(Encoding.UTF8.GetBytes(xml), Dictionary);
                 entry.Write(data, 0, data.Length);
             }
+        }
+
+        /// <summary>
+        /// Rules that know Alpha (A_V1) and Beta (B_V1, B_V2, ...) and put the pair under the given
+        /// reaction and message attribute.
+        /// </summary>
+        internal void WriteRules(string relativePath, string result, string messageIdAttribute)
+        {
+            WriteMpk(relativePath, "rules.xml", @"<infoBase>
+  <productLine><productVersion id='A_V1' displayName='Alpha' displayVersion='1.0'/></productLine>
+  <productLine><productVersion id='B_V([0-9])' displayName='Beta' displayVersion='$1.0'/></productLine>
+  <incompatibilityPair id1='A_' id2='B_' result='" + result + "' " + messageIdAttribute + @"='IncompatibleProducts'/>
+</infoBase>");
         }
 
         /// <summary>

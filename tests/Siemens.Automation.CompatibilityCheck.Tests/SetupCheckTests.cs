@@ -11,20 +11,14 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
     /// </summary>
     public class SetupCheckTests
     {
-        const string Rules = @"<infoBase>
-  <productLine><productVersion id='A_V1' displayName='Alpha' displayVersion='1.0'/></productLine>
-  <productLine><productVersion id='B_V([0-9])' displayName='Beta' displayVersion='$1.0'/></productLine>
-  <incompatibilityPair id1='A_' id2='B_' result='PreventInstallation' setupMessageId='IncompatibleProducts'/>
-</infoBase>";
-
         [Fact]
         public void SetupCheck_WritesTheClashOfAnAddedProductIntoTheSetupFile()
         {
             using (var layout = new Layout())
             {
                 layout.CopyBuilt("app", "Siemens.Automation.CompatibilityCheck.exe", "libzlib128-tia.so");
-                layout.WriteMpk("app/InfoBase/rules.mpk", "rules.xml", Rules);
-                layout.Write("install/Meta/ProductVersion/A.xml", "<productVersion id='A_V1'><product displayName='Alpha' displayVersion='1.0' type='Product'/></productVersion>");
+                layout.WriteRules("app/InfoBase/rules.mpk", "PreventInstallation", "setupMessageId");
+                layout.Write("install/Meta/ProductVersion/A.xml", Layout.Alpha);
                 string setupInfo = layout.Write("SetupInfo.xml", "<SetupInfo language='en'><AddedProducts><ProductVersion id='B_V2'/></AddedProducts></SetupInfo>");
 
                 // Mono's registry, pointed at the layout; the started program inherits the setting.

@@ -8,19 +8,13 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
     /// </summary>
     public class StatementTests
     {
-        const string Rules = @"<infoBase>
-  <productLine><productVersion id='A_V1' displayName='Alpha' displayVersion='1.0'/></productLine>
-  <productLine><productVersion id='B_V([0-9])' displayName='Beta' displayVersion='$1.0'/></productLine>
-  <incompatibilityPair id1='A_' id2='B_' result='NoStartup' portalMessageId='IncompatibleProducts'/>
-</infoBase>";
-
         static string[] RunExample(string installedProductId, string displayName)
         {
             using (var layout = new Layout())
             {
                 layout.CopyBuilt("bin", "StatementExample.exe", "Siemens.Automation.CompatibilityCheck.exe", "libzlib128-tia.so");
-                layout.WriteMpk("InfoBase/rules.mpk", "rules.xml", Rules);
-                layout.Write("Meta/ProductVersion/A.xml", "<productVersion id='A_V1'><product displayName='Alpha' displayVersion='1.0' type='Product'/></productVersion>");
+                layout.WriteRules("InfoBase/rules.mpk", "NoStartup", "portalMessageId");
+                layout.Write("Meta/ProductVersion/A.xml", Layout.Alpha);
                 layout.WriteMpk("Meta/ProductVersion/Other.mpk", "Other.xml", "<productVersion id='" + installedProductId + "'><product displayName='" + displayName + "' displayVersion='2.0' type='Product'/></productVersion>");
 
                 string output;
