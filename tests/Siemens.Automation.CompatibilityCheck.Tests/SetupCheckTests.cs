@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Xml;
 using Microsoft.Win32;
 using Xunit;
@@ -23,7 +24,8 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
 
                 // Mono's registry, pointed at the layout; the started program inherits the setting.
                 Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(layout.Root, "registry"));
-                using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Siemens\Automation\_InstalledSW\TIAP16\EditionMain"))
+                var keyName = (string)typeof(InstalledProducts).GetField("s_ProductRegistryKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                using (var key = Registry.LocalMachine.CreateSubKey(keyName))
                     key.SetValue("Path", Path.Combine(layout.Root, "install"));
 
                 string output;
@@ -48,7 +50,7 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
 
                 Assert.Equal(-1, Analyzer.Main(new[] { "-caller=setup" }));
                 Assert.Equal(-1, Analyzer.Main(new[] { "-caller=portal", "-file=" + malformed }));
-                Assert.Equal(-2, Analyzer.Main(new[] { "-caller=tiap", "-file=" + malformed }));
+                Assert.Equal(-2, Analyzer.Main(new[] { "-caller=SETUP", "-file=" + malformed }));
             }
         }
     }
