@@ -1,9 +1,11 @@
 /* Stand-in for zlib128-tia.dll, the native zlib 1.2.8 build with minizip and a few helpers that
  * the program imports and that can't be had. Debian's zlib and minizip do the work: this file
- * defines only what the program calls and they lack. The three minizip functions below take the
- * managed structs' 32-bit fields, copy them to and from minizip's own structs and call minizip's
- * function of the same name; every other import is found in zlib and minizip themselves. Their
- * pointer parameters keep minizip's declared types, but point at the managed layouts below. */
+ * defines only what the program calls and they lack. unzGetCurrentFileInfo64 below calls
+ * minizip's function of the same name and copies minizip's own struct into the managed struct's
+ * 32-bit fields; every other import is found in zlib and minizip themselves. Its pointer
+ * parameter keeps minizip's declared type, but points at the managed layout below.
+ * zipOpenNewFileInZip4_64 is imported but called by nothing, so its 32-bit entry info is not
+ * converted. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdint.h>
@@ -18,11 +20,6 @@ typedef struct {
     uint32_t size_filename, size_file_extra, size_file_comment, disk_num_start, internal_fa, external_fa;
     uint32_t tm_sec, tm_min, tm_hour, tm_mday, tm_mon, tm_year;
 } managed_file_info;
-
-/* ZipReadableFile.UnzipFilePos */
-typedef struct {
-    uint32_t pos_in_zip_directory, num_of_file;
-} managed_file_pos;
 
 static void *minizip(const char *name)
 {
@@ -60,27 +57,6 @@ int unzGetCurrentFileInfo64(unzFile file, unz_file_info64 *managed, char *file_n
         info->tm_year = own.tmu_date.tm_year;
     }
     return status;
-}
-
-int unzGetFilePos64(unzFile file, unz64_file_pos *managed)
-{
-    managed_file_pos *pos = (managed_file_pos *)managed;
-    int (*get)(unzFile, unz64_file_pos *) = minizip("unzGetFilePos64");
-    unz64_file_pos own;
-    int status = get(file, &own);
-    if (status == UNZ_OK) {
-        pos->pos_in_zip_directory = (uint32_t)own.pos_in_zip_directory;
-        pos->num_of_file = (uint32_t)own.num_of_file;
-    }
-    return status;
-}
-
-int unzGoToFilePos64(unzFile file, const unz64_file_pos *managed)
-{
-    const managed_file_pos *pos = (const managed_file_pos *)managed;
-    int (*go)(unzFile, const unz64_file_pos *) = minizip("unzGoToFilePos64");
-    unz64_file_pos own = { pos->pos_in_zip_directory, pos->num_of_file };
-    return go(file, &own);
 }
 
 /* The z_stream helpers of Zlib128Codec. */

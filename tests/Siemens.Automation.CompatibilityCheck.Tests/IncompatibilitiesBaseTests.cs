@@ -49,6 +49,24 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
             Assert.Equal(Reaction.NoStartup, Between(rules, "ABX", "BCY").Reaction);
             Assert.Equal(Reaction.NoStartup, Between(rules, "BCY", "ABX").Reaction);
             Assert.Equal(Reaction.PreventInstallation, Between(rules, "ABX", "BX").Reaction);
+
+            // The wider rule written the other way round.
+            var reversed = new Rules(Rule("B", "A", Reaction.PreventInstallation), Rule("AB", "BC", Reaction.NoStartup));
+            Assert.Equal(Reaction.NoStartup, Between(reversed, "ABX", "BCY").Reaction);
+        }
+
+        [Fact]
+        public void Incompatibility_CarriesThePairOfEachCallAndLeavesEarlierResultsAsTheyWere()
+        {
+            var rules = new Rules(Rule("A", "C", Reaction.NoStartup));
+
+            // No line knows CX and it has no display texts, so its id names it.
+            var first = Between(rules, "AX", "CX");
+            Assert.Equal("CX", first.ProductDisplayName2);
+
+            Between(rules, "AY", "CY");
+            Assert.Equal("AX", first.ProductId1);
+            Assert.Equal("CX", first.ProductId2);
         }
 
         [Fact]

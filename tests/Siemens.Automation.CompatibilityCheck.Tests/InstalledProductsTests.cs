@@ -42,8 +42,10 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
                 layout.Write("P.xml", Product("LOOSE"));
                 layout.WriteMpk("A.mpk", "P.xml", Product("PACKED"));
                 layout.WriteMpk("B.mpk", "Q.xml", Product("Q"));
+                layout.WriteMpk("B.mpk", "R.xml", Product("R"));
+                layout.WriteMpk("B.mpk", "S.xml", Product("S"));
 
-                Assert.Equal(new[] { "LOOSE", "Q" }, Read(layout));
+                Assert.Equal(new[] { "LOOSE", "Q", "R", "S" }, Read(layout));
             }
         }
     }

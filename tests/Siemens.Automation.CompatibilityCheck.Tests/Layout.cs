@@ -39,11 +39,12 @@ namespace Siemens.Automation.CompatibilityCheck.Tests
         }
 
         /// <summary>
-        /// A zip archive whose entries are zlib streams compressed with the preset dictionary.
+        /// A zip archive whose entries are zlib streams compressed with the preset dictionary; each
+        /// call adds an entry.
         /// </summary>
         internal void WriteMpk(string relativePath, string entryName, string xml)
         {
-            using (var zip = new ZipArchive(File.Create(FilePath(relativePath)), ZipArchiveMode.Create))
+            using (var zip = new ZipArchive(File.Open(FilePath(relativePath), FileMode.OpenOrCreate), ZipArchiveMode.Update))
             using (var entry = zip.CreateEntry(entryName).Open())
             {
                 byte[] data = Zlib(Encoding.UTF8.GetBytes(xml), Dictionary);

@@ -45,7 +45,7 @@ namespace Siemens.Automation.CompatibilityCheck
 			foreach (FileInfo productVersionFileInfo in metaXmlProductVersionFileInfos)
 			{
 				string xmlFilename = productVersionFileInfo.Name;
-				using (XmlReader xmlReader = XmlReader.Create(productVersionFileInfo.OpenRead()))
+				using (XmlReader xmlReader = XmlReader.Create(productVersionFileInfo.OpenRead(), new XmlReaderSettings { CloseInput = true }))
 				{
 					ReadInstalledInfoXml(xmlReader, string.Empty, productVersionFileInfo.Name, dependentProducts);
 					xmlFileList.Add(xmlFilename);
@@ -95,11 +95,13 @@ namespace Siemens.Automation.CompatibilityCheck
 		/// </summary>
 		internal static string ReadInstalledPath()
 		{
-			RegistryKey productRegistryKey = Registry.LocalMachine.OpenSubKey(s_ProductRegistryKey);
-			if (productRegistryKey == null)
-				return string.Empty;
-			
-			return productRegistryKey.GetValue("Path") as string;
+			using (RegistryKey productRegistryKey = Registry.LocalMachine.OpenSubKey(s_ProductRegistryKey))
+			{
+				if (productRegistryKey == null)
+					return string.Empty;
+				
+				return productRegistryKey.GetValue("Path") as string;
+			}
 		}
 		
 		

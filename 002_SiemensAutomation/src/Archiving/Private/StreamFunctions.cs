@@ -125,9 +125,9 @@ namespace Siemens.Automation.Archiving.Private
                         // computed before Seek moves the stream.
                         return (m_Stream.Position + offset) == m_Stream.Seek(offset, seekOrigin) ? 0 : -1;
                     case SeekOrigin.End:
-                        // Seeking 0 from End on a 100-byte stream gives 100, and 100 + 0 equals
-                        // Length, so the call succeeds.
-                        return (m_Stream.Seek(offset, seekOrigin) + offset == m_Stream.Length) ? 0 : -1;
+                        // Seeking -22 from End on a 100-byte stream gives 78, which equals Length
+                        // plus the offset, so the call succeeds.
+                        return (m_Stream.Seek(offset, seekOrigin) == m_Stream.Length + offset) ? 0 : -1;
                     default:
                         return -1;
                 }

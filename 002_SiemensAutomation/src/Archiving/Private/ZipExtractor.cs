@@ -45,8 +45,8 @@ namespace Siemens.Automation.Archiving.Private
         public IFile GetFile(ZipArchivedFileInfo fileInfo)
         {
             ThrowIfDisposed();
-            // A null parent is passed, so GetInternalPath cannot be used on files created here.
-            return new ZipReadableFile(this, null, fileInfo);
+            // The name in the file info is the entry's path from the archive's root.
+            return new ZipReadableFile(this, this, fileInfo);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Siemens.Automation.Archiving.Private
                         throw new InvalidOperationException("Could not read the name of the current zip entry.");
                     }
 
-                    String fileName = Encoding.UTF8.GetString(buffer, 0, (int)info.SizeFilename);
+                    String fileName = Encoding.UTF8.GetString(buffer, 0, Math.Min((int)info.SizeFilename, buffer.Length));
 
                     // Empty names are skipped, so no element with an empty name is created.
                     if (fileName.Length > 0)

@@ -33,7 +33,7 @@ namespace Siemens.Automation.Archiving.Private
 
         private UnzipFilePos m_Pos;
 
-        private ZipReadableFile(String name, Int64 size, DateTime lastModifiedDate, ZipExtractor archive, ZipReadableDirectory parentDirectory)
+        private ZipReadableFile(String name, Int64 size, DateTime lastModifiedDate, ZipExtractor archive, IPathProviderInternal parentDirectory)
             : base(archive, name, lastModifiedDate)
         {
             m_ParentDirectory = parentDirectory;
@@ -55,16 +55,14 @@ namespace Siemens.Automation.Archiving.Private
             }
         }
 
-        internal ZipReadableFile(ZipExtractor archive, ZipReadableDirectory parentDirectory, ZipArchivedFileInfo fileInfo)
+        internal ZipReadableFile(ZipExtractor archive, IPathProviderInternal parentDirectory, ZipArchivedFileInfo fileInfo)
             : this(fileInfo.Name, fileInfo.Size, fileInfo.Timestamp, archive, parentDirectory)
         {
-            // The 64-bit values are cut to 32 bits; entries with a position beyond uint range
-            // would point to the wrong place.
-            m_Pos.PosInZipDirectory = (uint)fileInfo.Position;
-            m_Pos.NumOfFile = (uint)fileInfo.Index;
+            m_Pos.PosInZipDirectory = (ulong)fileInfo.Position;
+            m_Pos.NumOfFile = (ulong)fileInfo.Index;
         }
 
-        public ZipArchivedFileInfo FileInfo => new ZipArchivedFileInfo(Name, m_Size, Timestamp, m_Pos.PosInZipDirectory, m_Pos.NumOfFile);
+        public ZipArchivedFileInfo FileInfo => new ZipArchivedFileInfo(Name, m_Size, Timestamp, (long)m_Pos.PosInZipDirectory, (long)m_Pos.NumOfFile);
 
         public override void Dispose()
         {
@@ -104,12 +102,12 @@ namespace Siemens.Automation.Archiving.Private
         }
 
         /// <summary>
-        /// Must match the native file-position layout of two 32-bit fields.
+        /// Must match the native file-position layout of two 64-bit fields.
         /// </summary>
         internal struct UnzipFilePos
         {
-            public UInt32 PosInZipDirectory;
-            public UInt32 NumOfFile;
+            public UInt64 PosInZipDirectory;
+            public UInt64 NumOfFile;
         }
     }
 }

@@ -75,9 +75,9 @@ namespace Siemens.Automation.Archiving.Private
         internal struct ZipFileEntryInfo
         {
             public ZipDateTimeInfo TmzDate;
-            public UInt64 DosDate;
-            public UInt64 InternalFileAttribute;
-            public UInt64 ExternalFileAttribute;
+            public UInt32 DosDate;
+            public UInt32 InternalFileAttribute;
+            public UInt32 ExternalFileAttribute;
         }
 
         #endregion

@@ -37,8 +37,8 @@ public abstract class IncompatibilitiesBase : IncompatibilityResources, IIncompa
         var incompatibility = SelectSingleIncompatibility(product1.Id, product2.Id);
         if (incompatibility != null)
         {
-            // The rule is the stored instance shared by both key orders, so these assignments stay
-            // on it until the next call that selects it overwrites them.
+            // The rule is a copy made for this call, so these assignments leave the stored rule
+            // and earlier results as they are.
             incompatibility.ProductInfo1 = ImportInfoBaseDisplayOptions(product1);
             incompatibility.ProductInfo2 = ImportInfoBaseDisplayOptions(product2);
             return incompatibility;
@@ -125,14 +125,14 @@ public abstract class IncompatibilitiesBase : IncompatibilityResources, IIncompa
 
     /// <summary>
     /// Caller-supplied info wins if it has a display name or version; otherwise the catalogue entry
-    /// is used, which is null when no line matches.
+    /// is used, or the caller's info when no line matches.
     /// </summary>
     private ProductInfo ImportInfoBaseDisplayOptions(ProductInfo productInfo)
     {
         if (!string.IsNullOrEmpty(productInfo.DisplayName) || !string.IsNullOrEmpty(productInfo.DisplayVersion))
             return productInfo;
 
-        return ProductLines.GetKnownProductInfo(productInfo.Id);
+        return ProductLines.GetKnownProductInfo(productInfo.Id) ?? productInfo;
     }
 
     /// <summary>
@@ -221,7 +221,8 @@ public abstract class IncompatibilitiesBase : IncompatibilityResources, IIncompa
 
     /// <summary>
     /// Keys act as prefixes: a rule applies when id1 starts with its key and id2 with the partner
-    /// key. Every stored key is scanned on each call.
+    /// key. Every stored key is scanned on each call. Each rule comes back as a copy whose ids are
+    /// the keys in this order, so a rule stored as (B, A) is compared as (A, B) for ids AX and BX.
     /// </summary>
     private IList<Incompatibility> FilterIncompatibilities(string id1, string id2)
     {
@@ -234,7 +235,7 @@ public abstract class IncompatibilitiesBase : IncompatibilityResources, IIncompa
             {
                 if (!id2.StartsWith(pair2.Key)) continue;
 
-                list.Add(pair2.Value);
+                list.Add(new Incompatibility(pair2.Value.Reaction, pair2.Value.DisplayMessage, pair1.Key, pair2.Key));
             }
         }
 

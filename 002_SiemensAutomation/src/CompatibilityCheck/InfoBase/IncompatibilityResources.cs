@@ -58,7 +58,7 @@ namespace Siemens.Automation.CompatibilityCheck.InfoBase
 			}
 			try
 			{
-				return m_ResourceManager.GetString(resourceId, m_CultureInfo);
+				return m_ResourceManager.GetString(resourceId, m_CultureInfo) ?? string.Empty;
 			}
 			catch (InvalidOperationException)
             {
