@@ -38,7 +38,7 @@ namespace Siemens.Automation.CompatibilityCheck
                 {
                 var xmlFilename = xmlFile.Name;
                 // A file that is not valid XML throws and stops building the whole list.
-                using (var xmlReader = XmlReader.Create (xmlFile.OpenRead()))
+                using (var xmlReader = XmlReader.Create (xmlFile.OpenRead(), new XmlReaderSettings { CloseInput = true }))
                     {
                     ReadInstalledInfoXml (xmlReader, string.Empty, xmlFile.Name, dependentProducts);
                     productXmlFilenames.Add (xmlFilename);
@@ -77,14 +77,16 @@ namespace Siemens.Automation.CompatibilityCheck
         #region non-public Methods
         internal static string ReadInstalledPath()
             {
-            // The key is never disposed; a missing key gives an empty path.
-            RegistryKey productRegistryKey = Registry.LocalMachine.OpenSubKey (s_ProductRegistryKey);
-            if (productRegistryKey == null)
-                return string.Empty;
+            // A missing key gives an empty path.
+            using (RegistryKey productRegistryKey = Registry.LocalMachine.OpenSubKey (s_ProductRegistryKey))
+                {
+                if (productRegistryKey == null)
+                    return string.Empty;
 
-            // Returns null when Path is missing or is not a string; the caller handles null like
-            // an empty path.
-            return productRegistryKey.GetValue ("Path") as string;
+                // Returns null when Path is missing or is not a string; the caller handles null like
+                // an empty path.
+                return productRegistryKey.GetValue ("Path") as string;
+                }
             }
 
         void ReadInstalledInfoXml(XmlReader xmlReader, string mpkFilename, string xmlFilename, ProductInfoList dependentProducts)

@@ -57,9 +57,9 @@ namespace Siemens.Automation.CompatibilityCheck
             string criteriaDisplayName = criteriaProductInfo.DisplayName;
             string criteriaDisplayVersion = criteriaProductInfo.DisplayVersion;
             // When both criteria parts are not set, && binds first, so the empty test decides;
-            // otherwise a null display name here throws.
+            // otherwise a null display name here compares unequal to a set one.
             return (string.IsNullOrEmpty (criteriaDisplayName) && string.IsNullOrEmpty (criteriaDisplayVersion) || 
-                    m_DisplayName.Equals (criteriaDisplayName) && m_DisplayVersion.Equals (criteriaDisplayVersion));
+                    string.Equals (m_DisplayName, criteriaDisplayName) && string.Equals (m_DisplayVersion, criteriaDisplayVersion));
             }
 
         public object Clone()

@@ -37,9 +37,10 @@ namespace Siemens.Automation.Archiving.Private
 		public IFile GetFile (ZipArchivedFileInfo fileInfo)
 		{
 			// Only the position and index from the stored info are used to reach the entry later,
-			// so no directory scan is needed here; the file gets no parent directory.
+			// so no directory scan is needed here; the archive is the file's parent, since the
+			// name in the stored info is the entry's path from the archive's root.
 			ThrowIfDisposed ();
-            return new ZipReadableFile (this, null, fileInfo);
+            return new ZipReadableFile (this, this, fileInfo);
         }
 
         /// <summary>
@@ -94,7 +95,7 @@ namespace Siemens.Automation.Archiving.Private
 					// read the name of the current zip file
 					byte[] namebuf = new byte [512];
 		            ZlibDllWrapper.UnzipFileInfo info;
-					// Names longer than the 512-byte buffer are cut by the native side; extra
+					// Names longer than the 512-byte buffer are cut to the bytes that fit; extra
 					// field and comment are not requested.
 					if (NativeMethods.UnzGetCurrentFileInfo (ArchiveHandle,
 					                                         out info, namebuf, 512,
@@ -103,7 +104,7 @@ namespace Siemens.Automation.Archiving.Private
 						throw new InvalidOperationException ("Could not read the name of the current zip entry.");
 
 					// Create the full path and build it up
-					string name = Encoding.UTF8.GetString (namebuf, 0, (int) info.SizeFilename);
+					string name = Encoding.UTF8.GetString (namebuf, 0, Math.Min ((int) info.SizeFilename, namebuf.Length));
 					// Entries with an empty name are skipped but still advance the cursor.
 					if (name.Length > 0)
 						{

@@ -19,14 +19,14 @@ namespace Siemens.Automation.Archiving.Private
 
         #region data structure
         /// <summary>
-        /// The layout must match the native file position struct, two 32-bit fields in this order.
+        /// The layout must match the native file position struct, two 64-bit fields in this order.
         /// </summary>
         internal struct UnzipFilePos
         {
             /// <summary>Position der Datei im Zip-Archiv nach Datei-Header</summary>
-            public uint PosInZipDirectory;
+            public ulong PosInZipDirectory;
             /// <summary>Anzahl der Datei im Archiv</summary>
-            public uint NumOfFile;
+            public ulong NumOfFile;
         }
         #endregion
 
@@ -35,7 +35,7 @@ namespace Siemens.Automation.Archiving.Private
         /// <summary>
         /// Initializes a new instance.
         /// </summary>
-        private ZipReadableFile(string name, long size, DateTime lastModifiedDate, ZipExtractor archive, ZipReadableDirectory parentDirectory)
+        private ZipReadableFile(string name, long size, DateTime lastModifiedDate, ZipExtractor archive, IPathProviderInternal parentDirectory)
             : base(archive, name, lastModifiedDate)
             {
             m_ParentDirectory = parentDirectory;
@@ -61,12 +61,11 @@ namespace Siemens.Automation.Archiving.Private
         /// <summary>
         /// Initializes a new instance.
         /// </summary>
-        internal ZipReadableFile(ZipExtractor archive, ZipReadableDirectory parentDirectory, ZipArchivedFileInfo fileInfo)
+        internal ZipReadableFile(ZipExtractor archive, IPathProviderInternal parentDirectory, ZipArchivedFileInfo fileInfo)
             : this(fileInfo.Name, fileInfo.Size, fileInfo.Timestamp, archive, parentDirectory)
             {
-            // The casts cut off values above the 32-bit range of the native struct.
-            m_Pos.PosInZipDirectory = (uint) fileInfo.Position;
-            m_Pos.NumOfFile = (uint) fileInfo.Index;
+            m_Pos.PosInZipDirectory = (ulong) fileInfo.Position;
+            m_Pos.NumOfFile = (ulong) fileInfo.Index;
             }
 
         #endregion
@@ -79,7 +78,7 @@ namespace Siemens.Automation.Archiving.Private
             get {
                 // Round-trips through the ZipArchivedFileInfo constructor, so the entry can be
                 // reopened later without a new scan.
-                return new ZipArchivedFileInfo (Name, m_Size, Timestamp, m_Pos.PosInZipDirectory, m_Pos.NumOfFile);
+                return new ZipArchivedFileInfo (Name, m_Size, Timestamp, (long) m_Pos.PosInZipDirectory, (long) m_Pos.NumOfFile);
                 }
             }
 
