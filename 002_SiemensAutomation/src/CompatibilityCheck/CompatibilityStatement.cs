@@ -114,9 +114,9 @@ namespace Siemens.Automation.CompatibilityCheck
 		
 		private static string GetInstallationPath()
 		{
-			Assembly uninstallExe = Assembly.GetEntryAssembly();
-			if (uninstallExe != null)
-				return Path.GetDirectoryName(Path.GetDirectoryName(uninstallExe.Location));
+			Assembly entryAssembly = Assembly.GetEntryAssembly();
+			if (entryAssembly != null)
+				return Path.GetDirectoryName(Path.GetDirectoryName(entryAssembly.Location));
 			return null;
 		}
 		

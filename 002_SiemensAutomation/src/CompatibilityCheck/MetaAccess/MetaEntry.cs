@@ -16,7 +16,7 @@ namespace Siemens.Automation.CompatibilityCheck.MetaAccess
 	/// </summary>
 	internal sealed class MetaEntry : IDisposable
 	{
-		private const string s_Var2 = "<./>\r\n";
+		private const string s_PresetDictionary = "<./>\r\n";
 		private readonly FileInfo m_FileInfo;
 		private readonly string m_EntryName;
 		private FileStream m_Stream;
@@ -88,7 +88,7 @@ namespace Siemens.Automation.CompatibilityCheck.MetaAccess
 					
 					IFile metaEntry = m_Archive.GetFile(m_EntryName);
 					m_FileStream = metaEntry.OpenRead();
-					m_DeflateStream = new ZlibDeflateStream(m_FileStream, new ZlibDeflateDictionary(Encoding.GetEncoding(1252).GetBytes(s_Var2)));
+					m_DeflateStream = new ZlibDeflateStream(m_FileStream, new ZlibDeflateDictionary(Encoding.GetEncoding(1252).GetBytes(s_PresetDictionary)));
 					m_XmlReader = XmlReader.Create(m_DeflateStream);
 				}
 			return m_XmlReader;
