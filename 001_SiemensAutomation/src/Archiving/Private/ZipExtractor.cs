@@ -53,18 +53,15 @@ namespace Siemens.Automation.Archiving.Private
             ScanOnce();
 
             // Keyed by entry name, so a later entry with the same name overwrites an earlier one.
-            Dictionary <string, ZipArchivedFileInfo> dirCollects = new Dictionary <string, ZipArchivedFileInfo>();
-            var dir = GetFiles();
+            Dictionary <string, ZipArchivedFileInfo> fileInfos = new Dictionary <string, ZipArchivedFileInfo>();
+            foreach (var archivedFile in GetFiles())
             {
-                foreach (var extractedDir in dir)
-                {
-                    // The cast holds only while GetFiles yields files built by
-                    // ZipReadableDirectory.
-                    ZipReadableFile file = (ZipReadableFile) extractedDir;
-                    dirCollects[file.Name] = file.FileInfo;
-                }
+                // The cast holds only while GetFiles yields files built by
+                // ZipReadableDirectory.
+                ZipReadableFile file = (ZipReadableFile) archivedFile;
+                fileInfos[file.Name] = file.FileInfo;
             }
-            return dirCollects;
+            return fileInfos;
         }
 
         /// <summary>
@@ -82,7 +79,7 @@ namespace Siemens.Automation.Archiving.Private
 			int err = NativeMethods.UnzGoToFirstFile (ArchiveHandle);
 			// The directory is built before the loop so that it can be disposed if any entry
 			// fails.
-			ZipReadableDirectory archive = new ZipReadableDirectory ();
+			ZipReadableDirectory rootDirectory = new ZipReadableDirectory ();
 			try
 			{
 				do
@@ -131,7 +128,7 @@ namespace Siemens.Automation.Archiving.Private
 						
 						// Each file built here reads the cursor position, so this call must come
 						// before UnzGoToNextFile.
-						archive.BuildUp(this, path, lastModified, fileSize);
+						rootDirectory.BuildUp(this, path, lastModified, fileSize);
 						}
 					// Any result other than UNZ_END_OF_LIST_OF_FILE repeats the loop, and a
 					// negative one is raised at the top of the next pass.
@@ -141,13 +138,13 @@ namespace Siemens.Automation.Archiving.Private
 				}
 			catch
 				{
-				((IDisposable) archive).Dispose();
+				((IDisposable) rootDirectory).Dispose();
 				// The partly built directory is disposed, and then the original exception is
 				// rethrown unchanged.
 				throw;
 				}
 
-            return archive;
+            return rootDirectory;
 		}
 
 		/// <summary>
