@@ -60,9 +60,8 @@ namespace Siemens.Automation.Archiving.Private
 
 			// LPStr marshalling with ThrowOnUnmappableChar makes a name that cannot be mapped to
 			// the ANSI code page throw instead of being changed silently.
-			IntPtr archiveHandle = ZipReadableArchiveData.NativeMethods.UnzOpen (filename, ref functions);
 			// A zero handle means the open failed; it is returned unchecked.
-			return archiveHandle;
+			return NativeMethods.UnzOpen (filename, ref functions);
 			}
 
 		public override Stream CreateStream (string fullPath)

@@ -118,7 +118,7 @@ namespace Siemens.Automation.Archiving.Private
             // The current file is recorded before the error check, so a failed open is still
             // closed later.
             int err = NativeMethods.UnzOpenCurrentFile (archiveHandle, Archive.GetPasswordString());
-            ((ZipExtractor) Archive).SetCurrentFile (this);
+            Archive.SetCurrentFile (this);
 
             if (err < 0)
                 throw new IOException ("Unable to open a zip file's stream.");

@@ -87,7 +87,7 @@ namespace Siemens.Automation.Archiving.Private
             // The current file is set before the status check, so a failed open still gets closed
             // later by CloseCurrentFile.
             var ret = NativeMethods.UnzOpenCurrentFile(ptr, Archive.GetPasswordString());
-            ((ZipExtractor)Archive).SetCurrentFile(this);
+            Archive.SetCurrentFile(this);
             if (ret < 0)
             {
                 throw new IOException("Unable to open a zip file's stream.");

@@ -203,9 +203,7 @@ namespace Siemens.Automation.Compression.Private
             }
 
             // Bytes copied by this call; 0 tells the caller the data is exhausted.
-            length = destination - offset;
-            
-            return length;
+            return destination - offset;
         }
 
         /// <summary>

@@ -111,9 +111,9 @@ namespace Siemens.Automation.Compression.Private.Engines
 		[SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.UnmanagedCode)]
         protected internal override void ResetOutputBuffer()
 		{
-			// The native side may write up to 32768 bytes at this address, so the buffer pinned by
-			// OutputHandle must be at least that large.
-			NativeMethods.ResetOutputBuffer(m_UnmanagedStream, 32768u, OutputHandle.AddrOfPinnedObject());
+			// The native side may write up to BufferSize bytes at this address, so the buffer pinned
+			// by OutputHandle must be at least that large.
+			NativeMethods.ResetOutputBuffer(m_UnmanagedStream, BufferSize, OutputHandle.AddrOfPinnedObject());
 		}
 
 		[SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.UnmanagedCode)]
