@@ -8,7 +8,7 @@ using Xunit;
 namespace Siemens.Automation.CompatibilityCheck.Tests
 {
     /// <summary>
-    /// Job 1: the setup check, the program's start.
+    /// The setup check, the program's start.
     /// </summary>
     public class SetupCheckTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 namespace Siemens.Automation.CompatibilityCheck.Tests
 {
     /// <summary>
-    /// Job 2: the statement for a calling program, started through the example as the README
+    /// The statement for a calling program, started through the example as the README
     /// lays it out.
     /// </summary>
     public class StatementTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Siemens.Automation.CompatibilityCheck.Tests
 {
     /// <summary>
-    /// Job 3: decompressing a zlib stream.
+    /// Decompressing a zlib stream.
     /// </summary>
     public class ZlibDeflateStreamTests
     {
